@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityScript.Lang;
+
+[System.Serializable]
+public class ProtocolImport : MonoBehaviour {
+
+	public Transform[] myProtocols;
+	public Transform protocolPrefab;
+	public Group[] myProtocolScripts;
+	public TextAsset myText;
+	public TextAsset myNames;
+	public bool importing;
+
+	public virtual void  Start (){if(importing) {ImportProtocols(myText.text); } }
+
+	public virtual void  ImportProtocols ( string startString  ){var tempArray = startString.Split(System.Environment.NewLine[0]);
+
+		for (var i = 0; i < myProtocolScripts.Length;i++) {
+			myProtocols[i] = Instantiate(protocolPrefab, Vector3.zero, Quaternion.identity);
+			myProtocolScripts[i] = myProtocols[i].gameObject.GetComponent("Group") as Group; }
+
+		for (var i = 0; i < tempArray.Length;i++) {
+			var pointArray = tempArray[i].Split(","[0]);
+			for(var j=0;j<pointArray.Length;j++) {if(pointArray[j].Length>0) {//get rid of extra characters (usually from excel creating "#,##" instead of 2,3)
+					pointArray[j] = pointArray[j].Substring(1,pointArray[j].Length-1);
+					pointArray[j] = pointArray[j].Substring(0,pointArray[j].Length-1); } }
+			if(pointArray.Length>1) {myProtocolScripts[UnityBuiltins.parseInt(pointArray[1])-1].AddPointDetailed(UnityBuiltins.parseInt(pointArray[2])-1,UnityBuiltins.parseInt(pointArray[3])); }
+			if(i < myProtocols.Length) {myProtocols[i].parent = transform; } }
+
+		var nameLines = myNames.text.Split(System.Environment.NewLine[0]);
+		for (var i = 0; i < nameLines.Length;i++) {
+			var pointInfo = nameLines[i].Split(","[0]);
+			for(var j=0;j<pointInfo.Length;j++) {if(pointInfo[j].Length>0) {//get rid of extra characters (usually from excel creating "#,##" instead of 2,3)
+					pointInfo[j] = pointInfo[j].Substring(1,pointInfo[j].Length-1);
+					pointInfo[j] = pointInfo[j].Substring(0,pointInfo[j].Length-1); } }
+			if(pointInfo.Length>1) {myProtocols[UnityBuiltins.parseInt(pointInfo[0])-1].name = pointInfo[1]; } } }
+}

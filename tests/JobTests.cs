@@ -1,0 +1,160 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// the tests share the stand-in's one scene, so they run one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class JobTests
+{
+    const string Blue = "RGBA(0.10, 0.10, 1.00, 1.00)", Grey = "RGBA(0.70, 0.70, 0.70, 0.00)", Red = "RGBA(1.00, 0.00, 0.00, 1.00)";
+    static readonly string prefs = Path.Combine(Path.GetTempPath(), "vr-experiment-tests.prefs");
+
+    // builds the example's scene with this load file (null: a path that does not exist)
+    static ImportFile Start(string load, bool keepPrefs = false)
+    {
+        Player.Reset();
+        PlayerPrefs.path = prefs;
+        if (!keepPrefs) File.Delete(prefs);
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, load ?? "");
+        if (load == null) File.Delete(file);
+        var scene = Scene.Build();
+        scene.fileName = file;
+        return scene;
+    }
+
+    // runs the player on these commands; what each `show` printed
+    static string[] Play(string commands)
+    {
+        var output = new StringWriter();
+        Player.Run(new StringReader(commands), output);
+        return output.ToString().Split("Main Camera").Skip(1).ToArray();
+    }
+
+    static string[] Run(string load, string commands = "") { Start(load); return Play(commands); }
+
+    [Fact]
+    public void Job1_LoadFileLightsItsPointsWithLabels()
+    {
+        var screen = Run("# a comment\n\"point\",\"2\",\"\",\"0\"\n\"point\",\"5\",\"\",\"1\"\n").Single();
+        Assert.Contains("Kidney (1.00, 0.00, 0.00) screen (579, 384) " + Blue, screen);
+        Assert.Contains("Lung (1.00, 1.00, 0.00) screen (579, 451) " + Grey, screen);
+        Assert.Contains("\"Kidney\"", screen);
+        Assert.Contains("\"Lung\"", screen);
+        Assert.DoesNotContain("Liver", screen);
+    }
+
+    [Fact]
+    public void Job1_MissingLoadFileLightsNothingAndNothingFails()
+    {
+        var screen = Run(null).Single();
+        Assert.DoesNotContain("Label", screen);
+        Assert.DoesNotContain("Exception", screen);
+    }
+
+    [Fact]
+    public void Job2_ChartShowsItsPointsAndTitle()
+    {
+        var screen = Run("\"chart\",\"1\",\"\",\"0\"").Single();
+        Assert.Contains("Kidney (1.00, 0.00, 0.00) screen (579, 384) " + Blue, screen);
+        Assert.Contains("Liver (-1.00, 0.00, 0.00) screen (445, 384) " + Blue, screen);
+        Assert.Contains("Title (0.00, 3.50, 0.00) \"Pain\"", screen);
+        Assert.DoesNotContain("Heart", screen);
+    }
+
+    [Fact]
+    public void Job3_ProtocolShowsItsPointsOptionalOnesGrey()
+    {
+        var screen = Run("\"protocol\",\"2\",\"\",\"0\"").Single();
+        Assert.Contains("Heart (0.00, -1.00, 0.00) screen (512, 317) " + Blue, screen);
+        Assert.Contains("Stomach (-1.00, -1.00, 0.00) screen (445, 317) " + Grey, screen);
+        Assert.Contains("Title (0.00, 3.50, 0.00) \"Nausea\"", screen);
+    }
+
+    [Fact]
+    public void Job4_LanguageLineRenamesPointsAndCharts()
+    {
+        var screen = Run("FR\n\"chart\",\"2\",\"\",\"0\"").Single();
+        Assert.Contains("\"Coeur\"", screen);
+        Assert.Contains("\"Poumon\"", screen);
+        Assert.Contains("Title (0.00, 3.50, 0.00) \"Sommeil\"", screen);
+        Assert.Equal("Nausee", ImportFile.myself.master.myProtocols.myProtocols[1].name);
+    }
+
+    [Fact]
+    public void Job5_PointsImportedFromPointsFileSortedById()
+    {
+        var points = Start("").master;
+        Play("");
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, points.myPointScripts.Select(p => p.id));
+        Assert.Equal("Heart", points.myPoints[3].name);
+        Assert.Equal("(0.00, -1.00, 0.00)", points.myPoints[3].position.ToString());
+    }
+
+    [Fact]
+    public void Job6_ChartsImportedWithPointsAndNames()
+    {
+        var charts = Start("").master.myCharts;
+        Assert.Equal(new[] { "Pain", "Sleep" }, charts.myCharts.Select(c => c.name));
+        Assert.Equal(new[] { 3, 4 }, charts.myChartScripts[1].myPoints);
+    }
+
+    [Fact]
+    public void Job7_ProtocolsImportedWithPointsOptionalFlagsAndNames()
+    {
+        var protocols = Start("").master.myProtocols;
+        Assert.Equal(new[] { "Stress", "Nausea" }, protocols.myProtocols.Select(c => c.name));
+        Assert.Equal(new[] { 0, 5 }, protocols.myProtocolScripts[0].myPoints);
+        Assert.Equal(new[] { false, true }, protocols.myProtocolScripts[0].pointOptional);
+    }
+
+    [Fact]
+    public void Job8_ClickTurnsPointRedAgainTurnsItBackAnotherTurnsOthersBack()
+    {
+        var screens = Run("\"chart\",\"1\",\"\",\"0\"", "click 579 384\nshow\nclick 579 384\nshow\nclick 579 384\nclick 445 384\n");
+        Assert.Contains("Kidney (1.00, 0.00, 0.00) screen (579, 384) " + Red, screens[0]);
+        Assert.Contains("screen (579, 393) " + Red + " \"Kidney\"", screens[0]);
+        Assert.Contains("Kidney (1.00, 0.00, 0.00) screen (579, 384) " + Blue, screens[1]);
+        Assert.Contains("Kidney (1.00, 0.00, 0.00) screen (579, 384) " + Blue, screens[2]);
+        Assert.Contains("Liver (-1.00, 0.00, 0.00) screen (445, 384) " + Red, screens[2]);
+    }
+
+    [Fact]
+    public void Job9_KeysTurnTheEarCtrlDragZoomsAndDimsTheLight()
+    {
+        var screen = Run("\"point\",\"1\",\"\",\"0\"", "key W 20\ndrag 200 300 200 340 ctrl").Single();
+        Assert.Contains("Shen Men (0.00, 0.95, 0.31)", screen);
+        Assert.StartsWith(" (0.00, 0.00, -4.00)", screen);
+        Assert.Contains("intensity 0.10", screen);
+    }
+
+    [Fact]
+    public void Job9_TurnStopsAtMaxXShiftDragPansTabMirrors()
+    {
+        var screen = Run("\"point\",\"1\",\"\",\"0\"\n\"point\",\"2\",\"\",\"0\"", "key UpArrow 100\ndrag 200 300 210 300 shift\nkey Tab 1").Single();
+        Assert.Contains("Shen Men (0.00, 0.50, 0.87)", screen);
+        Assert.Contains("Kidney (-1.00, 0.00, 0.00)", screen);
+        Assert.StartsWith(" (-2.00, 0.00, -10.00)", screen);
+    }
+
+    [Fact]
+    public void Job12_DraggingAHandleMovesThePointAlongItTheViewHolds()
+    {
+        var arrows = Start("\"point\",\"1\",\"\",\"0\"").master.myPoints[0].parent.GetComponent<ArrowScript>();
+        var moved = Play("drag 535 451 585 451").Single();
+        Assert.Contains("Shen Men (-0.50, 1.00, 0.00)", moved);
+        Assert.StartsWith(" (0.00, 0.00, -10.00)", moved);
+        arrows.GoToSleep();
+        Assert.DoesNotContain("Arrow X", Play("").Single());
+        arrows.WakeKidsUp();
+        Assert.Contains("Arrow X", Play("").Single());
+    }
+
+    [Fact]
+    public void Job13_LosingFocusQuits()
+    {
+        Assert.Empty(Run("", "blur\nshow"));
+    }
+}
