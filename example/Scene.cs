@@ -60,6 +60,7 @@ public static class Scene
         view.portugueseMode = new[] { "Mover", "Adicionar", "Remover", "Nomear" };
         view.spanishButtons = new[] { "Editar", "Aceptar" };
         view.spanishMode = new[] { "Mover", "Anadir", "Quitar", "Nombrar" };
+        view.toolBackground = new Texture();
         view.myLight = new GameObject("Light").AddComponent<Light>();
 
         var ear = Shape("Ear", Vector3.zero, new Vector3(6, 6, .2f), new Color(1, .8f, .7f));

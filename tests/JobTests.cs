@@ -139,6 +139,54 @@ public class JobTests
         Assert.StartsWith(" (-2.00, 0.00, -10.00)", screen);
     }
 
+    // the panel: Edit (855, 738), its modes Move, Add, Remove, Name 50 pixels apart below, OK (855, 428)
+    const string Protocol2 = "\"protocol\",\"2\",\"\",\"0\"", AddTragus = "click 855 738\nclick 855 638\nclick 400 250\ntype Tragus\nclick 855 428\n";
+
+    [Fact]
+    public void Job4_LanguageLineSwitchesThePanel()
+    {
+        var screen = Run("FR", "click 855 738").Single();
+        Assert.Contains("Button \"Editer\"", screen);
+        Assert.Contains("Button \"Supprimer\"", screen);
+    }
+
+    [Fact]
+    public void Job10_AddMoveNameAndRemoveALabelEachSaved()
+    {
+        var added = Run(Protocol2, AddTragus + "show").First();
+        Assert.Contains("User Point(Clone) (-1.67, -1.99, -0.10) screen (400, 250) RGBA(0.00, 1.00, 0.00, 1.00)", added);
+        Assert.Contains("\"Tragus\"", added);
+        Assert.EndsWith("_1,Tragus+", PlayerPrefs.GetString("22", ""));
+        Assert.Contains("User Point(Clone) (-1.37, 2.02, -0.10)", Play("click 855 688\nclick 400 250\nclick 420 520").Single());
+        Assert.StartsWith("-1.36", PlayerPrefs.GetString("22", ""));
+        Assert.Contains("\"Apex\"", Play("click 855 538\nclick 420 520\ntype Apex\nclick 855 428").Single());
+        Assert.EndsWith("_1,Apex+", PlayerPrefs.GetString("22", ""));
+        Assert.DoesNotContain("User Point", Play("click 855 588\nclick 420 520").Single());
+        Assert.Equal("", PlayerPrefs.GetString("22", null));
+    }
+
+    [Fact]
+    public void Job11_LabelsComeBackAtTheNextStartOfTheSameProtocol()
+    {
+        Run(Protocol2, AddTragus);
+        Start(Protocol2, keepPrefs: true);
+        var screen = Play("").Single();
+        Assert.Contains("User Point(Clone) (-1.67, -1.99, -0.10)", screen);
+        Assert.Contains("\"Tragus\"", screen);
+        Start("\"protocol\",\"1\",\"\",\"0\"", keepPrefs: true);
+        Assert.DoesNotContain("User Point", Play("").Single());
+    }
+
+    [Fact]
+    public void Job11_AnUnnamedLabelComesBackAsAPointAlone()
+    {
+        Start(Protocol2);
+        PlayerPrefs.SetString("22", "1,1,0_0+");
+        var screen = Play("").Single();
+        Assert.Contains("User Point(Clone) (1.00, 1.00, 0.00)", screen);
+        Assert.Equal(2, screen.Split("Label(Clone)").Length - 1);
+    }
+
     [Fact]
     public void Job12_DraggingAHandleMovesThePointAlongItTheViewHolds()
     {

@@ -1,5 +1,6 @@
 // Stand-in for Unity's screen, time, application, saved preferences and input (UnityEngine is not available here).
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -57,5 +58,35 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
         public static float GetAxis(string axis) => axis == "Mouse X" ? mouse.x - lastMouse.x : axis == "Mouse Y" ? mouse.y - lastMouse.y : 0;
+    }
+}
+
+namespace UnityEngine
+{
+    // immediate-mode controls, y from the top of the screen; `show` lists those drawn in its frame
+    public static class GUI
+    {
+        internal static readonly List<string> drawn = new List<string>();
+        internal static string typed;
+
+        public static void DrawTexture(Rect rect, Texture texture) => Draw("Texture", "", rect);
+
+        // pressed when the mouse goes down in its rect
+        public static bool Button(Rect rect, string text)
+        {
+            Draw("Button", text, rect);
+            var (x, y) = (Input.mouse.x, Screen.height - Input.mouse.y);
+            return Input.pressed && x >= rect.x && x <= rect.x + rect.width && y >= rect.y && y <= rect.y + rect.height;
+        }
+
+        public static string TextField(Rect rect, string text)
+        {
+            text = typed ?? text;
+            Draw("TextField", text, rect);
+            return text;
+        }
+
+        static void Draw(string kind, string text, Rect r) => drawn.Add(string.Format(CultureInfo.InvariantCulture,
+            "{0} \"{1}\" ({2:F0}, {3:F0}, {4:F0}, {5:F0}) click ({6:F0}, {7:F0})", kind, text, r.x, r.y, r.width, r.height, r.x + r.width / 2, Screen.height - r.y - r.height / 2));
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player (UnityEngine is not available here): the scene's objects, the player loop,
-// the keyboard and mouse driven by text commands, and `show`, which prints what a frame would render.
+// the keyboard, mouse and typing driven by text commands, and `show`, which prints what a frame would render.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -53,7 +53,12 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Log(script, e.InnerException); return null; }
         }
 
-        // Start once before the first Update, Update, then the coroutines that waited for this frame
+        static void Send(string method, params object[] args)
+        {
+            foreach (var script in Scene<MonoBehaviour>().Where(s => s.started).ToArray()) Call(script, method, args);
+        }
+
+        // Start once before the first Update, Update, the coroutines that waited for this frame, OnGUI
         public static void Frame()
         {
             var waiting = routines.ToArray();
@@ -62,9 +67,12 @@ namespace UnityEngine
                 script.started = true;
                 if (Call(script, "Start") is IEnumerator routine) script.StartCoroutine(routine);
             }
-            foreach (var script in Scene<MonoBehaviour>().ToArray().Where(s => s.started)) Call(script, "Update");
+            Send("Update");
             foreach (var (owner, routine) in waiting)
                 if (!owner || !Step(owner, routine)) routines.Remove((owner, routine));
+            GUI.drawn.Clear();
+            Send("OnGUI");
+            GUI.typed = null;
             Input.lastMouse = Input.mouse;
             Input.pressed = Input.released = false;
             Input.keysDown.Clear();
@@ -104,7 +112,8 @@ namespace UnityEngine
                         for (var i = 0; i < n[2]; i++) Frame();
                         Input.keys.Remove(key);
                         break;
-                    case "blur": foreach (var script in Scene<MonoBehaviour>().ToArray()) Call(script, "OnApplicationFocus", false); break;
+                    case "type": GUI.typed = line.Trim().Substring(5); Frame(); break;
+                    case "blur": Send("OnApplicationFocus", false); break;
                     case "show": Show(); break;
                     default: output.WriteLine("unknown command: " + line); break;
                 }
@@ -112,7 +121,7 @@ namespace UnityEngine
             if (!Application.quitting) Show();
         }
 
-        // renders a frame: the camera, the light, each shown object and each text
+        // renders a frame: the camera, the light, each shown object and each text, then the controls drawn
         static void Show()
         {
             Frame();
@@ -130,6 +139,7 @@ namespace UnityEngine
                 if (light) line += FormattableString.Invariant($" intensity {light.intensity:F2}");
                 output.WriteLine(line);
             }
+            GUI.drawn.ForEach(output.WriteLine);
         }
     }
 }

@@ -180,6 +180,24 @@ public class CameraControl : MonoBehaviour {
 		//zoom on light
 		myLight.intensity = (7-curZoom)*.1f; }
 
+	public virtual void  OnGUI (){var panel = new Rect(Screen.width - Screen.height*.44f,0,Screen.height*.44f,Screen.height);
+		GUI.DrawTexture(panel,toolBackground);
+		if(GUI.Button(new Rect(panel.x+10,10,panel.width-20,40),buttonNames[0])) {editing = !editing; }
+		if(editing) {for(var i=0;i<modeString.Length;i++) {if(GUI.Button(new Rect(panel.x+10,60+i*50,panel.width-20,40),modeString[i])) {editMode = i; } } }
+		if(naming) {nameString = GUI.TextField(new Rect(panel.x+10,270,panel.width-20,40),nameString);
+			if(GUI.Button(new Rect(panel.x+10,320,panel.width-20,40),buttonNames[1])) {
+				Point pointScript = (Point)PointControl.myself.userPoints[pointFocus].gameObject.GetComponent("Point");
+				if(pointScript.myTextObject) {((TextMesh)pointScript.myTextObject.gameObject.GetComponent(typeof(TextMesh))).text = nameString; }
+				else {
+					Transform theNameObject = Instantiate(PointControl.myself.myText,PointControl.myself.userPoints[pointFocus].position + Camera.main.transform.up * 0.15f,Quaternion.identity);
+					((TextMesh)theNameObject.gameObject.GetComponent(typeof(TextMesh))).text = nameString;
+					theNameObject.parent = PointControl.myself.transform.parent;
+					pointScript.myTextObject = theNameObject;
+					theNameObject.GetComponent<Renderer>().material.color = Color.green; }
+				naming = false;
+				nameString = String.Empty;
+				StartCoroutine(SaveUserInfo()); } } }
+
 	public virtual IEnumerator SaveUserInfo (){yield return null;
 		string infoString = null;
 		foreach(var onePoint in PointControl.myself.userPoints) {
