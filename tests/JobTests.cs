@@ -139,6 +139,14 @@ public class JobTests
         Assert.StartsWith(" (-2.00, 0.00, -10.00)", screen);
     }
 
+    [Fact]
+    public void Job9_AnimateEarSwingsTheEar()
+    {
+        Start("\"point\",\"1\",\"\",\"0\"");
+        Camera.main.GetComponent<CameraControl>().animateEar = true;
+        Assert.DoesNotContain("Shen Men (0.00, 1.00, 0.00)", Play("frames 50").Single());
+    }
+
     // the panel: Edit (855, 738), its modes Move, Add, Remove, Name 50 pixels apart below, OK (855, 428)
     const string Protocol2 = "\"protocol\",\"2\",\"\",\"0\"", AddTragus = "click 855 738\nclick 855 638\nclick 400 250\ntype Tragus\nclick 855 428\n";
 

@@ -43,7 +43,7 @@ namespace UnityEngine
     // a perspective camera looking along its forward, the screen's y pointing up
     public sealed class Camera : Behaviour
     {
-        public float fieldOfView = 60;
+        const float fieldOfView = 60;
         public static Camera main => Player.Scene<Camera>().FirstOrDefault();
         float focal => Screen.height / 2f / MathF.Tan(fieldOfView * MathF.PI / 360);
 
