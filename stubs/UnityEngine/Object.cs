@@ -89,7 +89,6 @@ namespace UnityEngine
         {
             component.gameObject = this;
             components.Add(component);
-            if (component is MonoBehaviour script) Player.scripts.Add(script);
             return component;
         }
 

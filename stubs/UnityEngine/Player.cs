@@ -13,7 +13,6 @@ namespace UnityEngine
     public static class Player
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
         static readonly List<(MonoBehaviour owner, IEnumerator routine)> routines = new List<(MonoBehaviour, IEnumerator)>();
         static TextWriter output = Console.Out;
 
@@ -24,7 +23,6 @@ namespace UnityEngine
         public static void Reset()
         {
             objects.Clear();
-            scripts.Clear();
             routines.Clear();
             Input.keys.Clear();
             Input.mouse = Input.lastMouse = Vector3.zero;
@@ -59,7 +57,7 @@ namespace UnityEngine
         }
 
         // Start once before the first Update, Update, the coroutines that waited for this frame, OnGUI
-        public static void Frame()
+        static void Frame()
         {
             var waiting = routines.ToArray();
             foreach (var script in Scene<MonoBehaviour>().ToArray().Where(s => !s.started))
