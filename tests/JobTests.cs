@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -34,6 +35,9 @@ public class JobTests
     }
 
     static string[] Run(string load, string commands = "") { Start(load); return Play(commands); }
+
+    // a data file as a spreadsheet writes it, with CR LF line ends
+    static string CrLf(string text) => text.Replace("\n", "\r\n");
 
     [Fact]
     public void Job1_LoadFileLightsItsPointsWithLabels()
@@ -91,12 +95,18 @@ public class JobTests
         Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, points.myPointScripts.Select(p => p.id));
         Assert.Equal("Heart", points.myPoints[3].name);
         Assert.Equal("(0.00, -1.00, 0.00)", points.myPoints[3].position.ToString());
+        points.ImportPoints(CrLf(points.points.text));
+        Assert.Equal("(0.00, -1.00, 0.00)", points.myPoints[3].position.ToString());
     }
 
     [Fact]
     public void Job6_ChartsImportedWithPointsAndNames()
     {
         var charts = Start("").master.myCharts;
+        Assert.Equal(new[] { "Pain", "Sleep" }, charts.myCharts.Select(c => c.name));
+        Assert.Equal(new[] { 3, 4 }, charts.myChartScripts[1].myPoints);
+        charts.myNames = new TextAsset(CrLf(charts.myNames.text));
+        charts.ImportCharts(CrLf(charts.myText.text));
         Assert.Equal(new[] { "Pain", "Sleep" }, charts.myCharts.Select(c => c.name));
         Assert.Equal(new[] { 3, 4 }, charts.myChartScripts[1].myPoints);
     }
@@ -107,6 +117,10 @@ public class JobTests
         var protocols = Start("").master.myProtocols;
         Assert.Equal(new[] { "Stress", "Nausea" }, protocols.myProtocols.Select(c => c.name));
         Assert.Equal(new[] { 0, 5 }, protocols.myProtocolScripts[0].myPoints);
+        Assert.Equal(new[] { false, true }, protocols.myProtocolScripts[0].pointOptional);
+        protocols.myNames = new TextAsset(CrLf(protocols.myNames.text));
+        protocols.ImportProtocols(CrLf(protocols.myText.text));
+        Assert.Equal(new[] { "Stress", "Nausea" }, protocols.myProtocols.Select(c => c.name));
         Assert.Equal(new[] { false, true }, protocols.myProtocolScripts[0].pointOptional);
     }
 
@@ -161,7 +175,8 @@ public class JobTests
     [Fact]
     public void Job10_AddMoveNameAndRemoveALabelEachSaved()
     {
-        var added = Run(Protocol2, AddTragus + "show").First();
+        Assert.DoesNotContain("TextField", Run(Protocol2, "click 855 738\nclick 855 638\nclick 100 700").Single());
+        var added = Play(AddTragus.Replace("click 855 738\nclick 855 638\n", "") + "show").First();
         Assert.Contains("User Point(Clone) (-1.67, -1.99, -0.10) screen (400, 250) RGBA(0.00, 1.00, 0.00, 1.00)", added);
         Assert.Contains("\"Tragus\"", added);
         Assert.EndsWith("_1,Tragus+", PlayerPrefs.GetString("22", ""));
@@ -171,16 +186,22 @@ public class JobTests
         Assert.EndsWith("_1,Apex+", PlayerPrefs.GetString("22", ""));
         Assert.DoesNotContain("User Point", Play("click 855 588\nclick 420 520").Single());
         Assert.Equal("", PlayerPrefs.GetString("22", null));
+        var clicked = Play("click 855 638\nclick 400 250\nclick 855 428\nclick 600 300\nclick 855 428\nclick 855 588\nclick 400 250\n"
+            + "click 855 638\nclick 420 520\nclick 855 428\nclick 855 738\nclick 600 300").Single();
+        Assert.Contains("screen (600, 300) " + Red, clicked);
     }
 
     [Fact]
     public void Job11_LabelsComeBackAtTheNextStartOfTheSameProtocol()
     {
-        Run(Protocol2, AddTragus);
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Run(Protocol2, AddTragus.Replace("Tragus", "Tragus, left_1+2")); }
+        finally { CultureInfo.CurrentCulture = culture; }
         Start(Protocol2, keepPrefs: true);
         var screen = Play("").Single();
         Assert.Contains("User Point(Clone) (-1.67, -1.99, -0.10)", screen);
-        Assert.Contains("\"Tragus\"", screen);
+        Assert.Contains("\"Tragus, left_1+2\"", screen);
         Start("\"protocol\",\"1\",\"\",\"0\"", keepPrefs: true);
         Assert.DoesNotContain("User Point", Play("").Single());
     }

@@ -3,6 +3,7 @@ using UnityScript.Lang;
 using System.Collections;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 [System.Serializable]
 public class CameraControl : MonoBehaviour {
@@ -160,14 +161,14 @@ public class CameraControl : MonoBehaviour {
 							var curUser = 0;
 							foreach(var oldPoint in PointControl.myself.userPoints) {
 								newArrayUser[curUser] = oldPoint;
-								newArrayPointScript[curUser] = PointControl.myself.myUserPointScripts[curUser];
+								newArrayPointScript[curUser] = (Point)oldPoint.gameObject.GetComponent("Point");
 								curUser++; }
 							newArrayUser[curUser] = theNew;
 							newArrayPointScript[curUser] = (Point)theNew.gameObject.GetComponent("Point");
 							PointControl.myself.userPoints = newArrayUser;
-							PointControl.myself.myUserPointScripts = newArrayPointScript; }
+							PointControl.myself.myUserPointScripts = newArrayPointScript;
 						naming = true;
-						pointFocus = PointControl.myself.userPoints.Length-1; } } }
+						pointFocus = PointControl.myself.userPoints.Length-1; } } } }
 			else if(editMode == 2) {
 				if(Input.GetMouseButtonDown(0)) {if(!(Input.mousePosition.x >= Screen.width - Screen.height*.44f)) {
 						RemovePoint(Camera.main.ScreenPointToRay(Input.mousePosition),0,false); } } }
@@ -202,8 +203,8 @@ public class CameraControl : MonoBehaviour {
 		string infoString = null;
 		foreach(var onePoint in PointControl.myself.userPoints) {
 			Point pointScript = (Point)onePoint.gameObject.GetComponent("Point");
-			infoString = infoString + (onePoint.localPosition.x.ToString()+",")+(onePoint.localPosition.y.ToString()+",")+(onePoint.localPosition.z.ToString())+"_";
-			if(pointScript.myTextObject) {infoString = infoString + ("1,"+((TextMesh)pointScript.myTextObject.gameObject.GetComponent(typeof(TextMesh))).text); }
+			infoString = infoString + (onePoint.localPosition.x.ToString(CultureInfo.InvariantCulture)+",")+(onePoint.localPosition.y.ToString(CultureInfo.InvariantCulture)+",")+(onePoint.localPosition.z.ToString(CultureInfo.InvariantCulture))+"_";
+			if(pointScript.myTextObject) {infoString = infoString + ("1,"+Uri.EscapeDataString(((TextMesh)pointScript.myTextObject.gameObject.GetComponent(typeof(TextMesh))).text).Replace("_","%5F")); }
 				else {infoString = infoString + "0"; }
 			infoString = infoString + "+"; }
 		PlayerPrefs.SetString(ImportFile.myself.types[ImportFile.myself.lastMajor].ToString()+ImportFile.myself.ids[ImportFile.myself.lastMajor].ToString(),infoString); }
@@ -230,7 +231,7 @@ public class CameraControl : MonoBehaviour {
 						string[] coordinates = posAndNamer[0].Split(","[0]);
 						tempObject.localPosition = new Vector3(UnityBuiltins.parseFloat(coordinates[0]),UnityBuiltins.parseFloat(coordinates[1]),UnityBuiltins.parseFloat(coordinates[2]));
 						Transform theNameObject = Instantiate(PointControl.myself.myText,newUserPoints[curPoint].position + Camera.main.transform.up * 0.15f,Quaternion.identity);
-						((TextMesh)theNameObject.gameObject.GetComponent(typeof(TextMesh))).text = posAndNamer[1].Split(","[0])[1];
+						((TextMesh)theNameObject.gameObject.GetComponent(typeof(TextMesh))).text = Uri.UnescapeDataString(posAndNamer[1].Split(","[0])[1]);
 						theNameObject.parent = PointControl.myself.transform.parent;
 						((Point)newUserPoints[curPoint].gameObject.GetComponent("Point")).myTextObject = theNameObject;
 						theNameObject.GetComponent<Renderer>().material.color = Color.green; }

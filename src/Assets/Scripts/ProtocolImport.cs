@@ -13,7 +13,7 @@ public class ProtocolImport : MonoBehaviour {
 
 	public virtual void  Start (){if(importing) {ImportProtocols(myText.text); } }
 
-	public virtual void  ImportProtocols ( string startString  ){var tempArray = startString.Split(System.Environment.NewLine[0]);
+	public virtual void  ImportProtocols ( string startString  ){var tempArray = startString.Split(new string[]{"\r\n","\r","\n"},System.StringSplitOptions.None);
 
 		for (var i = 0; i < myProtocolScripts.Length;i++) {
 			myProtocols[i] = Instantiate(protocolPrefab, Vector3.zero, Quaternion.identity);
@@ -27,7 +27,7 @@ public class ProtocolImport : MonoBehaviour {
 			if(pointArray.Length>1) {myProtocolScripts[UnityBuiltins.parseInt(pointArray[1])-1].AddPointDetailed(UnityBuiltins.parseInt(pointArray[2])-1,UnityBuiltins.parseInt(pointArray[3])); }
 			if(i < myProtocols.Length) {myProtocols[i].parent = transform; } }
 
-		var nameLines = myNames.text.Split(System.Environment.NewLine[0]);
+		var nameLines = myNames.text.Split(new string[]{"\r\n","\r","\n"},System.StringSplitOptions.None);
 		for (var i = 0; i < nameLines.Length;i++) {
 			var pointInfo = nameLines[i].Split(","[0]);
 			for(var j=0;j<pointInfo.Length;j++) {if(pointInfo[j].Length>0) {//get rid of extra characters (usually from excel creating "#,##" instead of 2,3)

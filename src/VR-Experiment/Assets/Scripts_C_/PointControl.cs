@@ -144,7 +144,7 @@ public class PointControl : MonoBehaviour
     //Gets the file names from the string and creates necessary variables from that
     public virtual void ImportPoints(string startString)
     {
-        myStringPoints = startString.Split(Environment.NewLine[0]);
+        myStringPoints = startString.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None);
 
         myPointScripts = new Point[myStringPoints.Length];
         myPoints = new Transform[myStringPoints.Length];
