@@ -195,7 +195,8 @@ public class JobTests
     public void Job11_LabelsComeBackAtTheNextStartOfTheSameProtocol()
     {
         var culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ","; // as in German or French
         try { Run(Protocol2, AddTragus.Replace("Tragus", "Tragus, left_1+2")); }
         finally { CultureInfo.CurrentCulture = culture; }
         Start(Protocol2, keepPrefs: true);
