@@ -7,7 +7,7 @@ using Xunit;
 // the tests share the stand-in's one scene, so they run one at a time
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class SceneTests
 {
     const string Blue = "RGBA(0.10, 0.10, 1.00, 1.00)", Grey = "RGBA(0.70, 0.70, 0.70, 0.00)", Red = "RGBA(1.00, 0.00, 0.00, 1.00)";
     static readonly string prefs = Path.Combine(Path.GetTempPath(), "vr-experiment-tests.prefs");
@@ -40,7 +40,7 @@ public class JobTests
     static string CrLf(string text) => text.Replace("\n", "\r\n");
 
     [Fact]
-    public void Job1_LoadFileLightsItsPointsWithLabels()
+    public void LoadFileLightsItsPointsWithLabels()
     {
         var screen = Run("# a comment\n\"point\",\"2\",\"\",\"0\"\n\"point\",\"5\",\"\",\"1\"\n").Single();
         Assert.Contains("Kidney (1.00, 0.00, 0.00) screen (579, 384) " + Blue, screen);
@@ -51,7 +51,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job1_MissingLoadFileLightsNothingAndNothingFails()
+    public void MissingLoadFileLightsNothingAndNothingFails()
     {
         var screen = Run(null).Single();
         Assert.DoesNotContain("Label", screen);
@@ -59,7 +59,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job2_ChartShowsItsPointsAndTitle()
+    public void ChartShowsItsPointsAndTitle()
     {
         var screen = Run("\"chart\",\"1\",\"\",\"0\"").Single();
         Assert.Contains("Kidney (1.00, 0.00, 0.00) screen (579, 384) " + Blue, screen);
@@ -69,7 +69,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job3_ProtocolShowsItsPointsOptionalOnesGrey()
+    public void ProtocolShowsItsPointsOptionalOnesGrey()
     {
         var screen = Run("\"protocol\",\"2\",\"\",\"0\"").Single();
         Assert.Contains("Heart (0.00, -1.00, 0.00) screen (512, 317) " + Blue, screen);
@@ -78,7 +78,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job4_LanguageLineRenamesPointsAndCharts()
+    public void LanguageLineRenamesPointsAndCharts()
     {
         var screen = Run("FR\n\"chart\",\"2\",\"\",\"0\"").Single();
         Assert.Contains("\"Coeur\"", screen);
@@ -88,7 +88,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job5_PointsImportedFromPointsFileSortedById()
+    public void PointsImportedFromPointsFileSortedById()
     {
         var points = Start("").master;
         Play("");
@@ -100,7 +100,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_ChartsImportedWithPointsAndNames()
+    public void ChartsImportedWithPointsAndNames()
     {
         var charts = Start("").master.myCharts;
         Assert.Equal(new[] { "Pain", "Sleep" }, charts.myCharts.Select(c => c.name));
@@ -112,7 +112,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job7_ProtocolsImportedWithPointsOptionalFlagsAndNames()
+    public void ProtocolsImportedWithPointsOptionalFlagsAndNames()
     {
         var protocols = Start("").master.myProtocols;
         Assert.Equal(new[] { "Stress", "Nausea" }, protocols.myProtocols.Select(c => c.name));
@@ -125,7 +125,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job8_ClickTurnsPointRedAgainTurnsItBackAnotherTurnsOthersBack()
+    public void ClickTurnsPointRedAgainTurnsItBackAnotherTurnsOthersBack()
     {
         var screens = Run("\"chart\",\"1\",\"\",\"0\"", "click 579 384\nshow\nclick 579 384\nshow\nclick 579 384\nclick 445 384\n");
         Assert.Contains("Kidney (1.00, 0.00, 0.00) screen (579, 384) " + Red, screens[0]);
@@ -136,7 +136,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job9_KeysTurnTheEarCtrlDragZoomsAndDimsTheLight()
+    public void KeysTurnTheEarCtrlDragZoomsAndDimsTheLight()
     {
         var screen = Run("\"point\",\"1\",\"\",\"0\"", "key W 20\ndrag 200 300 200 340 ctrl").Single();
         Assert.Contains("Shen Men (0.00, 0.95, 0.31)", screen);
@@ -145,7 +145,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job9_TurnStopsAtMaxXShiftDragPansTabMirrors()
+    public void TurnStopsAtMaxXShiftDragPansTabMirrors()
     {
         var screen = Run("\"point\",\"1\",\"\",\"0\"\n\"point\",\"2\",\"\",\"0\"", "key UpArrow 100\ndrag 200 300 210 300 shift\nkey Tab 1").Single();
         Assert.Contains("Shen Men (0.00, 0.50, 0.87)", screen);
@@ -154,7 +154,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job9_AnimateEarSwingsTheEar()
+    public void AnimateEarSwingsTheEar()
     {
         Start("\"point\",\"1\",\"\",\"0\"");
         Camera.main.GetComponent<CameraControl>().animateEar = true;
@@ -165,7 +165,7 @@ public class JobTests
     const string Protocol2 = "\"protocol\",\"2\",\"\",\"0\"", AddTragus = "click 855 738\nclick 855 638\nclick 400 250\ntype Tragus\nclick 855 428\n";
 
     [Fact]
-    public void Job4_LanguageLineSwitchesThePanel()
+    public void LanguageLineSwitchesThePanel()
     {
         var screen = Run("FR", "click 855 738").Single();
         Assert.Contains("Button \"Editer\"", screen);
@@ -173,7 +173,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_AddMoveNameAndRemoveALabelEachSaved()
+    public void AddMoveNameAndRemoveALabelEachSaved()
     {
         Assert.DoesNotContain("TextField", Run(Protocol2, "click 855 738\nclick 855 638\nclick 100 700").Single());
         var added = Play(AddTragus.Replace("click 855 738\nclick 855 638\n", "") + "show").First();
@@ -192,7 +192,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_LabelsComeBackAtTheNextStartOfTheSameProtocol()
+    public void LabelsComeBackAtTheNextStartOfTheSameProtocol()
     {
         var culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
@@ -208,7 +208,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_AnUnnamedLabelComesBackAsAPointAlone()
+    public void AnUnnamedLabelComesBackAsAPointAlone()
     {
         Start(Protocol2);
         PlayerPrefs.SetString("22", "1,1,0_0+");
@@ -218,7 +218,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_DraggingAHandleMovesThePointAlongItTheViewHolds()
+    public void DraggingAHandleMovesThePointAlongItTheViewHolds()
     {
         var arrows = Start("\"point\",\"1\",\"\",\"0\"").master.myPoints[0].parent.GetComponent<ArrowScript>();
         var moved = Play("drag 535 451 585 451").Single();
@@ -231,7 +231,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job13_LosingFocusQuits()
+    public void LosingFocusQuits()
     {
         Assert.Empty(Run("", "blur\nshow"));
     }
