@@ -188,10 +188,10 @@ public class CameraControl : MonoBehaviour {
 		if(naming) {nameString = GUI.TextField(new Rect(panel.x+10,270,panel.width-20,40),nameString);
 			if(GUI.Button(new Rect(panel.x+10,320,panel.width-20,40),buttonNames[1])) {
 				Point pointScript = (Point)PointControl.myself.userPoints[pointFocus].gameObject.GetComponent("Point");
-				if(pointScript.myTextObject) {((TextMesh)pointScript.myTextObject.gameObject.GetComponent(typeof(TextMesh))).text = nameString; }
+				if(pointScript.myTextObject) {pointScript.myTextObject.GetComponent<TextMesh>().text = nameString; }
 				else {
 					Transform theNameObject = Instantiate(PointControl.myself.myText,PointControl.myself.userPoints[pointFocus].position + Camera.main.transform.up * 0.15f,Quaternion.identity);
-					((TextMesh)theNameObject.gameObject.GetComponent(typeof(TextMesh))).text = nameString;
+					theNameObject.GetComponent<TextMesh>().text = nameString;
 					theNameObject.parent = PointControl.myself.transform.parent;
 					pointScript.myTextObject = theNameObject;
 					theNameObject.GetComponent<Renderer>().material.color = Color.green; }
@@ -204,7 +204,7 @@ public class CameraControl : MonoBehaviour {
 		foreach(var onePoint in PointControl.myself.userPoints) {
 			Point pointScript = (Point)onePoint.gameObject.GetComponent("Point");
 			infoString = infoString + (onePoint.localPosition.x.ToString(CultureInfo.InvariantCulture)+",")+(onePoint.localPosition.y.ToString(CultureInfo.InvariantCulture)+",")+(onePoint.localPosition.z.ToString(CultureInfo.InvariantCulture))+"_";
-			if(pointScript.myTextObject) {infoString = infoString + ("1,"+Uri.EscapeDataString(((TextMesh)pointScript.myTextObject.gameObject.GetComponent(typeof(TextMesh))).text).Replace("_","%5F")); }
+			if(pointScript.myTextObject) {infoString = infoString + ("1,"+Uri.EscapeDataString(pointScript.myTextObject.GetComponent<TextMesh>().text).Replace("_","%5F")); }
 				else {infoString = infoString + "0"; }
 			infoString = infoString + "+"; }
 		PlayerPrefs.SetString(ImportFile.myself.types[ImportFile.myself.lastMajor].ToString()+ImportFile.myself.ids[ImportFile.myself.lastMajor].ToString(),infoString); }
@@ -231,7 +231,7 @@ public class CameraControl : MonoBehaviour {
 						string[] coordinates = posAndNamer[0].Split(","[0]);
 						tempObject.localPosition = new Vector3(UnityBuiltins.parseFloat(coordinates[0]),UnityBuiltins.parseFloat(coordinates[1]),UnityBuiltins.parseFloat(coordinates[2]));
 						Transform theNameObject = Instantiate(PointControl.myself.myText,newUserPoints[curPoint].position + Camera.main.transform.up * 0.15f,Quaternion.identity);
-						((TextMesh)theNameObject.gameObject.GetComponent(typeof(TextMesh))).text = Uri.UnescapeDataString(posAndNamer[1].Split(","[0])[1]);
+						theNameObject.GetComponent<TextMesh>().text = Uri.UnescapeDataString(posAndNamer[1].Split(","[0])[1]);
 						theNameObject.parent = PointControl.myself.transform.parent;
 						((Point)newUserPoints[curPoint].gameObject.GetComponent("Point")).myTextObject = theNameObject;
 						theNameObject.GetComponent<Renderer>().material.color = Color.green; }

@@ -113,7 +113,7 @@ public class Point : MonoBehaviour {
 					myKids.GetComponent<Renderer>().material.color = Color.red;
 				}				
 				
-				((TextMesh) myTextObject.gameObject.GetComponent(typeof(TextMesh))).GetComponent<Renderer>().material.color = Color.red;
+				myTextObject.GetComponent<Renderer>().material.color = Color.red;
 				return true;                
 			}
 			else {
@@ -123,7 +123,7 @@ public class Point : MonoBehaviour {
 					myKids.GetComponent<Renderer>().material.color = oldColor;
 				}
 
-				((TextMesh) myTextObject.gameObject.GetComponent(typeof(TextMesh))).GetComponent<Renderer>().material.color = oldColor;	
+				myTextObject.GetComponent<Renderer>().material.color = oldColor;	
 				return false;     
 			}	
 		}
@@ -135,7 +135,7 @@ public class Point : MonoBehaviour {
 						myKids.GetComponent<Renderer>().material.color = oldColor;
 					}
 					
-					((TextMesh) myTextObject.gameObject.GetComponent(typeof(TextMesh))).GetComponent<Renderer>().material.color = oldColor;	
+					myTextObject.GetComponent<Renderer>().material.color = oldColor;	
 			}
 			return false;
 		}

@@ -87,7 +87,7 @@ public class PointControl : MonoBehaviour
             var myTextObject = Instantiate(myText, myPoints[on].position + Camera.main.transform.up * 0.15f,
                 Quaternion.identity) as
                 Transform;
-            ((TextMesh) myTextObject.gameObject.GetComponent(typeof(TextMesh))).text = myPoints[on].name;
+            myTextObject.GetComponent<TextMesh>().text = myPoints[on].name;
             myTextObject.parent = transform.parent;
             myPointScripts[on].myTextObject = myTextObject;
         }
@@ -100,7 +100,7 @@ public class PointControl : MonoBehaviour
         var myTextObject =
             Instantiate(myText, myPoints[pointOn].position + Camera.main.transform.up * 0.15f, Quaternion.identity) as
                 Transform;
-        ((TextMesh) myTextObject.gameObject.GetComponent(typeof(TextMesh))).text = myPoints[pointOn].name;
+        myTextObject.GetComponent<TextMesh>().text = myPoints[pointOn].name;
         myTextObject.parent = transform.parent;
         myPointScripts[pointOn].myTextObject = myTextObject;
     }
@@ -114,7 +114,7 @@ public class PointControl : MonoBehaviour
         var myTextObject =
             Instantiate(myText, myPoints[pointOn].position + Camera.main.transform.up * 0.15f, Quaternion.identity) as
                 Transform;
-        ((TextMesh) myTextObject.gameObject.GetComponent(typeof(TextMesh))).text = myPoints[pointOn].name;
+        myTextObject.GetComponent<TextMesh>().text = myPoints[pointOn].name;
         myTextObject.parent = transform.parent;
         myPointScripts[pointOn].myTextObject = myTextObject;
     }
@@ -134,7 +134,7 @@ public class PointControl : MonoBehaviour
             var myTextObject = Instantiate(myText, myPoints[on].position + Camera.main.transform.up * 0.15f,
                 Quaternion.identity) as
                 Transform;
-            ((TextMesh) myTextObject.gameObject.GetComponent(typeof(TextMesh))).text = myPoints[on].name;
+            myTextObject.GetComponent<TextMesh>().text = myPoints[on].name;
             myTextObject.parent = transform.parent;
             myPointScripts[on].myTextObject = myTextObject;
             count++;
