@@ -85,8 +85,7 @@ public class PointControl : MonoBehaviour
         {
             myPointScripts[on].TurnOn();
             var myTextObject = Instantiate(myText, myPoints[on].position + Camera.main.transform.up * 0.15f,
-                Quaternion.identity) as
-                Transform;
+                Quaternion.identity);
             myTextObject.GetComponent<TextMesh>().text = myPoints[on].name;
             myTextObject.parent = transform.parent;
             myPointScripts[on].myTextObject = myTextObject;
@@ -98,8 +97,7 @@ public class PointControl : MonoBehaviour
     {
         myPointScripts[pointOn].TurnOn();
         var myTextObject =
-            Instantiate(myText, myPoints[pointOn].position + Camera.main.transform.up * 0.15f, Quaternion.identity) as
-                Transform;
+            Instantiate(myText, myPoints[pointOn].position + Camera.main.transform.up * 0.15f, Quaternion.identity);
         myTextObject.GetComponent<TextMesh>().text = myPoints[pointOn].name;
         myTextObject.parent = transform.parent;
         myPointScripts[pointOn].myTextObject = myTextObject;
@@ -112,8 +110,7 @@ public class PointControl : MonoBehaviour
         else StartCoroutine(myPointScripts[pointOn].TurnOnOptional());
 
         var myTextObject =
-            Instantiate(myText, myPoints[pointOn].position + Camera.main.transform.up * 0.15f, Quaternion.identity) as
-                Transform;
+            Instantiate(myText, myPoints[pointOn].position + Camera.main.transform.up * 0.15f, Quaternion.identity);
         myTextObject.GetComponent<TextMesh>().text = myPoints[pointOn].name;
         myTextObject.parent = transform.parent;
         myPointScripts[pointOn].myTextObject = myTextObject;
@@ -132,8 +129,7 @@ public class PointControl : MonoBehaviour
                 StartCoroutine(myPointScripts[on].TurnOnOptional());
 
             var myTextObject = Instantiate(myText, myPoints[on].position + Camera.main.transform.up * 0.15f,
-                Quaternion.identity) as
-                Transform;
+                Quaternion.identity);
             myTextObject.GetComponent<TextMesh>().text = myPoints[on].name;
             myTextObject.parent = transform.parent;
             myPointScripts[on].myTextObject = myTextObject;
@@ -154,7 +150,7 @@ public class PointControl : MonoBehaviour
             string[] lineStrings;
 
             //Instantiate new point
-            myPoints[count] = Instantiate(pointPrefab, Vector3.zero, Quaternion.identity) as Transform;
+            myPoints[count] = Instantiate(pointPrefab, Vector3.zero, Quaternion.identity);
             myPointScripts[count] = myPoints[count].gameObject.GetComponent("Point") as Point;
             lineStrings = myStringPoints[count].Split(","[0]);
 
