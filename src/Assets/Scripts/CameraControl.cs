@@ -86,8 +86,8 @@ public class CameraControl : MonoBehaviour {
 			else {curY -= rotSpeed*Time.deltaTime/3;
 				if(curY < -30) {invertYRot = false; } } }
 		//drag handles
-		if(Input.GetMouseButtonDown(0)) {if(!(Input.mousePosition.y<=Screen.height)) {noDrag = true; } }
-		if(!(Input.mousePosition.y>=Screen.height)) {noDrag = false; }
+		if(Input.GetMouseButtonDown(0)) {if(Input.mousePosition.y>Screen.height) {noDrag = true; } }
+		if(Input.mousePosition.y<Screen.height) {noDrag = false; }
 		if(!ArrowScript.movingPoint) {//movement
 			//switch handedness
 			if(Input.GetKeyDown(KeyCode.Tab)) {leftRight = !leftRight; altEarScale.localScale = new Vector3(altEarScale.localScale.x*-1,altEarScale.localScale.y,altEarScale.localScale.z); ear.localScale = new Vector3(ear.localScale.x*-1,ear.localScale.y,ear.localScale.z); }
@@ -131,7 +131,7 @@ public class CameraControl : MonoBehaviour {
 		//point and label handling
 		if(editing) {
 			if(editMode == 0) {//move label
-				if(Input.GetMouseButtonDown(0)) {if(!(Input.mousePosition.x >= Screen.width - Screen.height*.44f)) {
+				if(Input.GetMouseButtonDown(0)) {if(Input.mousePosition.x < Screen.width - Screen.height*.44f) {
 					var pointClick = 0;
 					var theRay = Camera.main.ScreenPointToRay(Input.mousePosition);
 					if(!movePoint) {
@@ -140,7 +140,7 @@ public class CameraControl : MonoBehaviour {
 								PointControl.myself.userPoints[pointFocus].GetComponent<Renderer>().material.color = Color.yellow;
 								break; }
 							pointClick++; } }
-					else {RaycastHit hit = new RaycastHit();
+					else {RaycastHit hit;
 						if(Physics.Raycast(theRay,out hit,1000,earMask)) {
 							PointControl.myself.userPoints[pointFocus].position = hit.point;
 							movePoint = false;
@@ -149,9 +149,9 @@ public class CameraControl : MonoBehaviour {
 							} }
 				} } }
 			else if(editMode == 1&&!naming) {//add label
-				if(Input.GetMouseButtonDown(0)) {if(!(Input.mousePosition.x >= Screen.width - Screen.height*.44f)) {
+				if(Input.GetMouseButtonDown(0)) {if(Input.mousePosition.x < Screen.width - Screen.height*.44f) {
 						var newRay = Camera.main.ScreenPointToRay(Input.mousePosition);
-						RaycastHit hit = new RaycastHit();
+						RaycastHit hit;
 						if(Physics.Raycast(newRay,out hit,1000,earMask)) {
 							var theNew = Instantiate(tempPoint,hit.point,Quaternion.identity);
 							theNew.GetComponent<Renderer>().material.color = Color.green;
@@ -170,9 +170,9 @@ public class CameraControl : MonoBehaviour {
 						naming = true;
 						pointFocus = PointControl.myself.userPoints.Length-1; } } } }
 			else if(editMode == 2) {
-				if(Input.GetMouseButtonDown(0)) {if(!(Input.mousePosition.x >= Screen.width - Screen.height*.44f)) {
+				if(Input.GetMouseButtonDown(0)) {if(Input.mousePosition.x < Screen.width - Screen.height*.44f) {
 						RemovePoint(Camera.main.ScreenPointToRay(Input.mousePosition),0,false); } } }
-			else {if(!naming) {if(Input.GetMouseButtonDown(0)) {if(!(Input.mousePosition.x >= Screen.width - Screen.height*.44f)) {
+			else {if(!naming) {if(Input.GetMouseButtonDown(0)) {if(Input.mousePosition.x < Screen.width - Screen.height*.44f) {
 					var theRay = Camera.main.ScreenPointToRay(Input.mousePosition);
 					var pointClick = 0;
 					foreach(var onePoint in PointControl.myself.userPoints) {
