@@ -215,9 +215,9 @@ public class CameraControl : MonoBehaviour {
 			Transform[] newUserPoints = new Transform[pointStrings.Length-1];
 			var curPoint = 0;
 			foreach(var pointString in pointStrings) {if(pointString.Length>1) {
-					string[] posAndNamer = pointString.Split("_"[0]);
-					if(posAndNamer[1] == "0") {
-						string[] splitCoords = posAndNamer[0].Split(","[0]);
+					string[] posAndName = pointString.Split("_"[0]);
+					if(posAndName[1] == "0") {
+						string[] splitCoords = posAndName[0].Split(","[0]);
 						Transform newObject = Instantiate(tempPoint,Vector3.zero,Quaternion.identity);
 						newObject.GetComponent<Renderer>().material.color = Color.green;
 						newObject.parent = PointControl.myself.myPoints[5].parent;
@@ -228,10 +228,10 @@ public class CameraControl : MonoBehaviour {
 						tempObject.GetComponent<Renderer>().material.color = Color.green;
 						tempObject.parent = PointControl.myself.myPoints[5].parent;
 						newUserPoints[curPoint] = tempObject;
-						string[] coordinates = posAndNamer[0].Split(","[0]);
+						string[] coordinates = posAndName[0].Split(","[0]);
 						tempObject.localPosition = new Vector3(UnityBuiltins.parseFloat(coordinates[0]),UnityBuiltins.parseFloat(coordinates[1]),UnityBuiltins.parseFloat(coordinates[2]));
 						Transform theNameObject = Instantiate(PointControl.myself.myText,newUserPoints[curPoint].position + Camera.main.transform.up * 0.15f,Quaternion.identity);
-						theNameObject.GetComponent<TextMesh>().text = Uri.UnescapeDataString(posAndNamer[1].Split(","[0])[1]);
+						theNameObject.GetComponent<TextMesh>().text = Uri.UnescapeDataString(posAndName[1].Split(","[0])[1]);
 						theNameObject.parent = PointControl.myself.transform.parent;
 						((Point)newUserPoints[curPoint].gameObject.GetComponent("Point")).myTextObject = theNameObject;
 						theNameObject.GetComponent<Renderer>().material.color = Color.green; }
