@@ -238,8 +238,7 @@ public class CameraControl : MonoBehaviour {
 					curPoint++; } }
 			PointControl.myself.userPoints = newUserPoints;
 			Point[] newUserScripts = new Point[newUserPoints.Length];
-			var pointScriptInc = 0;
-			for(;pointScriptInc<newUserPoints.Length;pointScriptInc++) {
+			for(var pointScriptInc=0;pointScriptInc<newUserPoints.Length;pointScriptInc++) {
 				newUserScripts[pointScriptInc] = (Point)newUserPoints[pointScriptInc].gameObject.GetComponent("Point");
 				newUserScripts[pointScriptInc].oldColor = Color.green; }
 			PointControl.myself.myUserPointScripts = newUserScripts; } }
