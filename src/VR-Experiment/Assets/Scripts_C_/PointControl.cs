@@ -55,23 +55,23 @@ public class PointControl : MonoBehaviour
             {
                 toWhite = false;
 
-                foreach (var combo in myPointScripts)
-                    if (combo && combo.GetComponent<Renderer>().enabled)
-                        if (combo.CheckClickFast())
+                foreach (var pointScript in myPointScripts)
+                    if (pointScript && pointScript.GetComponent<Renderer>().enabled)
+                        if (pointScript.CheckClickFast())
                             toWhite = true;
 
-                foreach (var combo in myUserPointScripts)
-                    if (combo && combo.GetComponent<Renderer>().enabled)
-                        if (combo.CheckClickFast())
+                foreach (var pointScript in myUserPointScripts)
+                    if (pointScript && pointScript.GetComponent<Renderer>().enabled)
+                        if (pointScript.CheckClickFast())
                             toWhite = true;
 
-                foreach (var combo in myPointScripts)
-                    if (combo && combo.GetComponent<Renderer>().enabled)
-                        combo.CheckClick();
+                foreach (var pointScript in myPointScripts)
+                    if (pointScript && pointScript.GetComponent<Renderer>().enabled)
+                        pointScript.CheckClick();
 
-                foreach (var combo in myUserPointScripts)
-                    if (combo && combo.GetComponent<Renderer>().enabled)
-                        combo.CheckClick();
+                foreach (var pointScript in myUserPointScripts)
+                    if (pointScript && pointScript.GetComponent<Renderer>().enabled)
+                        pointScript.CheckClick();
             }
 
             yield return null;
